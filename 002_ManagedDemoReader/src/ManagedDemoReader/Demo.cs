@@ -105,8 +105,8 @@ namespace ManagedDemoReader
         {
             string newName = newDemoName;
 
-            string newFullDemoPath = path + "\\" + newName;
-            string oldFullDemoPath = path + "\\" + name;
+            string newFullDemoPath = Path.Combine(path, newName);
+            string oldFullDemoPath = Path.Combine(path, name);
 
             if (name.Equals(newName))
                 return false;
@@ -202,7 +202,7 @@ namespace ManagedDemoReader
 
         public string DemoFullPath
         {
-            get { return path + "\\" + name; }
+            get { return Path.Combine(path, name); }
         }
 
         public string NewDemoPath
@@ -228,7 +228,7 @@ namespace ManagedDemoReader
             get
             {
                 string buf = newDemoName;
-                return path + "\\" + buf;
+                return Path.Combine(path, buf);
             }
         }
 
@@ -260,7 +260,7 @@ namespace ManagedDemoReader
         {
             get
             {
-                return !File.Exists(path + "\\" + name) ? DateTime.Now : File.GetLastWriteTime(path + "\\" + name);
+                return !File.Exists(Path.Combine(path, name)) ? DateTime.Now : File.GetLastWriteTime(Path.Combine(path, name));
             }
         }
 

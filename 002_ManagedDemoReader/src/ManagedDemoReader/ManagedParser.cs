@@ -29,6 +29,12 @@ namespace ManagedDemoReader
 
         #region PUBLIC METHODS... 
 
+        public void DecodeDemo(Demo demo)
+        {
+            output = demo;
+            new DemoDecoder(demo).Decode();
+        }
+
         public static int CalcCheckSum(string fileName)
         {
             int num = 0;
@@ -66,7 +72,7 @@ namespace ManagedDemoReader
             if (disposing)
             {
                 // Dispose unmanaged resources
-                NativeModule.delete((void*)NativeModule.nativeParser);
+                Module1.delete((void*)Module1.nativeParser);
             }
         }
 
