@@ -136,6 +136,7 @@ namespace MediaManager.Core
             _frame.btnClipboard.Click += btnClipboard_Click;
 
             _frame.btnXMLExport.Click += btnXMLExport_Click;
+            _frame.btnPlay.Click += btnPlay_Click;
         }
 
 
@@ -244,7 +245,7 @@ namespace MediaManager.Core
 
             foreach (ListViewItem item in _frame.demoListView.Items)
             {
-                String key = _currentDirectory + "\\" + item.Text;
+                String key = Path.Combine(_currentDirectory, item.Text);
                 if (_demoList.ContainsKey(key))
                 {
                     item.Checked = _frame.chkSelectAll.Checked;
@@ -257,7 +258,7 @@ namespace MediaManager.Core
             if (initializing)
                 return;
 
-            String key = _currentDirectory + "\\" + e.Item.Text;
+            String key = Path.Combine(_currentDirectory, e.Item.Text);
             if (_demoList.ContainsKey(key))
             {
                 Demo demo = _demoList[key];
@@ -281,7 +282,7 @@ namespace MediaManager.Core
             e.Item.BackColor = Color.FromKnownColor(KnownColor.MenuHighlight);
             e.Item.ForeColor = Color.White;
 
-            String key = _currentDirectory + "\\" + e.Item.Text;
+            String key = Path.Combine(_currentDirectory, e.Item.Text);
 
             if (_demoList.ContainsKey(key))
             {
@@ -305,7 +306,7 @@ namespace MediaManager.Core
             }
             else
             {
-                item += ":\\";
+                item += Path.IsPathRooted(item) ? "" : ":\\";
             }
             FillFolderList(item);
         }
@@ -329,7 +330,7 @@ namespace MediaManager.Core
             }
             else
             {
-                item = _currentDirectory + "\\" + item;
+                item = Path.Combine(_currentDirectory, item);
                 if (Directory.Exists(item))
                 {
                     FillFolderList(item);
@@ -417,7 +418,7 @@ namespace MediaManager.Core
                 }
                 else
                 {
-                    val += ":\\";
+                    val += Path.IsPathRooted(val) ? "" : ":\\";
                 }
                 if (savedPath != null && val.Equals(savedPath))
                 {
@@ -702,6 +703,7 @@ namespace MediaManager.Core
                     panel.UpdateTab(demo, this);
                 }
             }
+            _frame.tabControl1.Enabled = true;
 
             
             demo.ListViewItem.SubItems[1].Text = demo.Comment;
@@ -855,7 +857,7 @@ namespace MediaManager.Core
             {
                 if (item.Checked)
                 {
-                    items.Add(_currentDirectory + "\\" + item.Text);
+                    items.Add(Path.Combine(_currentDirectory, item.Text));
                 }
             }
 
@@ -935,7 +937,7 @@ namespace MediaManager.Core
             {
                 if (item.Checked)
                 {
-                    items.Add(_currentDirectory + "\\" + item.Text);
+                    items.Add(Path.Combine(_currentDirectory, item.Text));
                 }
             }
 
@@ -1026,9 +1028,9 @@ namespace MediaManager.Core
                 MessageBox.Show("No Game Directory set, please adjust the settings in the Settings Page");
                 return;
             }
-            if (!File.Exists(demoPath + "\\" + _currentDemo.DemoName))
+            if (!File.Exists(Path.Combine(demoPath, _currentDemo.DemoName)))
             {
-                File.Copy(_currentDemo.DemoFullPath, demoPath + "\\" + _currentDemo.DemoName);
+                File.Copy(_currentDemo.DemoFullPath, Path.Combine(demoPath, _currentDemo.DemoName));
 
                 if(_lastDemo != null && File.Exists(_lastDemo))
                 {
@@ -1039,7 +1041,7 @@ namespace MediaManager.Core
                     }
                 }
 
-                _lastDemo = demoPath + "\\" + _currentDemo.DemoName;
+                _lastDemo = Path.Combine(demoPath, _currentDemo.DemoName);
             }
             if (!_console.IsGameRunning)
             {
@@ -1080,12 +1082,12 @@ namespace MediaManager.Core
                 return false;
             }
             List<String> dirraw = new List<String>();
-            dirraw.AddRange(demoPath.Split('\\'));
+            dirraw.AddRange(demoPath.Split(Path.DirectorySeparatorChar));
             dirraw.RemoveAt(dirraw.Count - 1);
             StringBuilder builder = new StringBuilder();
             foreach (String str in dirraw)
             {
-                builder.Append(str + "\\");
+                builder.Append(str + Path.DirectorySeparatorChar);
             }
 
             mod = builder.ToString();
@@ -1094,7 +1096,7 @@ namespace MediaManager.Core
             StringBuilder commandBuilder = new StringBuilder();
             foreach (String str in dirraw)
             {
-                commandBuilder.Append(str + "\\");
+                commandBuilder.Append(str + Path.DirectorySeparatorChar);
             }
             if (Library.IsETDemo(demo.DemoExtension))
             {
@@ -1112,7 +1114,7 @@ namespace MediaManager.Core
                 return false;
             }
             mod = mod.Replace(exePath, "");
-            mod = mod.Replace("\\", "");
+            mod = mod.Replace(Path.DirectorySeparatorChar.ToString(), "");
 
             if (!File.Exists(exe))
             {
