@@ -9,6 +9,8 @@ using System.Xml.Serialization;
 using ManagedDemoReader;
 using MediaManager.Core;
 using Resources;
+using Ultraviolet.MovieMaker;
+using Library = MediaManager.Core.Library;
 
 namespace MediaManager.GUI.Panels {
     public class InfoPanel : UserControl, IPanel {
