@@ -82,6 +82,7 @@ namespace MediaManager.Tests
             File.WriteAllBytes(file, File.ReadAllBytes(TestHelpers.Sample).Take(900).ToArray());
 
             Demo demo = TestHelpers.Decode(file);
+            File.Delete(file);
 
             Assert.True(demo.HasData);
             Assert.Equal("oasis", demo.MapName);
@@ -99,6 +100,7 @@ namespace MediaManager.Tests
             File.WriteAllBytes(file, content);
 
             Demo demo = TestHelpers.Decode(file);
+            File.Delete(file);
 
             Assert.True(demo.HasData);
             Assert.Empty(demo.Players);

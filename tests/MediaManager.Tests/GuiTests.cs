@@ -21,6 +21,7 @@ namespace MediaManager.Tests
         {
             if (_frame != null && !_frame.IsDisposed)
                 _frame.Dispose();
+            Directory.Delete(_folder, true);
         }
 
         [Fact]

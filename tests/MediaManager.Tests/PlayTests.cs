@@ -13,6 +13,7 @@ namespace MediaManager.Tests
     {
         private readonly string _game;
         private MainFrame _frame;
+        private string _folder;
 
         public PlayTests()
         {
@@ -28,13 +29,16 @@ namespace MediaManager.Tests
         {
             new GameConsole(0).PrintConsole("quit");
             if (_frame != null)
+            {
                 _frame.Dispose();
+                Directory.Delete(_folder, true);
+            }
         }
 
         [Fact]
         public void PlayCopiesTheDemoStartsTheGameOnceAndSendsTheDemoCommand()
         {
-            string folder = DemoFolder();
+            string folder = _folder = DemoFolder();
             SetSetting("ETGAMEPATH", Path.Combine(_game, "etmain", "demos"));
             _frame = Start(folder);
             Show(_frame, folder, "sample_260b.dm_84");

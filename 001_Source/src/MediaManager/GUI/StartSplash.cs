@@ -33,7 +33,7 @@ namespace MediaManager.GUI
         public void step(string text)
         {
             _lblStep.Text = text + "...";
-            Refresh();
+            Application.DoEvents();
         }
     }
 }
