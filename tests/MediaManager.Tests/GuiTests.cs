@@ -65,9 +65,14 @@ namespace MediaManager.Tests
             Raise(_frame, "lstFolders_DoubleClick", EventArgs.Empty);
             Assert.EndsWith("Directory: " + Path.GetTempPath().TrimEnd('/'), _frame.Text);
 
+            // A drive opens its root folder
+            _frame.cmbDrive.SelectedIndex = 0;
+            Raise(_frame, "cmbDrive_SelectedIndexChanged", EventArgs.Empty);
+            Assert.EndsWith("Directory: " + Path.GetPathRoot(_folder), _frame.Text);
+
             _frame.quitToolStripMenuItem.PerformClick();
             WaitFor(() => _frame.IsDisposed);
-            Assert.Equal(Path.GetTempPath().TrimEnd('/'), Registry.CurrentUser.OpenSubKey("Software\\UVMediaManager").GetValue("LASTDEMOFOLDER"));
+            Assert.Equal(Path.GetPathRoot(_folder), Registry.CurrentUser.OpenSubKey("Software\\UVMediaManager").GetValue("LASTDEMOFOLDER"));
         }
 
         [Fact]
