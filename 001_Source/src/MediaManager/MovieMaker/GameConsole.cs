@@ -12,11 +12,9 @@ namespace Ultraviolet.MovieMaker
     {
         public const int ConsolePort = 27960;
 
-        private readonly int _game;
-
+        // Both games take their console lines on the same port here
         public GameConsole(int game)
         {
-            _game = game;
         }
 
         public bool IsGameRunning
