@@ -94,6 +94,28 @@ namespace MediaManager.Tests
         }
 
         [Fact]
+        public void ADecodeThatFailsIsReportedAndTheNextOneRuns()
+        {
+            File.Copy(Path.Combine(Path.GetDirectoryName(Sample), "broken_info.dm_84"), Path.Combine(_folder, "broken_info.dm_84"));
+            _frame = Start(_folder);
+
+            Row(_frame, "broken_info.dm_84").Selected = true;
+            WaitFor(() => _frame.toolStripStatusLabel.Text.StartsWith("Decoding failed: "));
+            Row(_frame, "broken_info.dm_84").Selected = false;
+            Assert.True(Show(_frame, _folder, "sample_260b.dm_84").HasData);
+
+            // Rescan and fragscan end with their message too
+            Row(_frame, "broken_info.dm_84").Checked = true;
+            _frame.cmbOption.SelectedIndex = 0;
+            _frame.btnRunEvent.PerformClick();
+            WaitFor(() => _frame.toolStripStatusLabel.Text.StartsWith("Decoding failed: "));
+            _frame.cmbOption.SelectedIndex = 1;
+            _frame.btnRunEvent.PerformClick();
+            WaitFor(() => _frame.toolStripStatusLabel.Text.StartsWith("Fragscan failed: "));
+            Assert.False(_frame.progressBar.Visible);
+        }
+
+        [Fact]
         public void RescanDecodesTheCheckedDemosAndTheFiltersPickFromThem()
         {
             _frame = Start(_folder);

@@ -727,6 +727,12 @@ namespace MediaManager.Core
 
         private void DoDecodeDemoCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _decoding = false;
+                UpdateTaskState("Decoding failed: " + e.Error.Message, false);
+                return;
+            }
             LoadInfo info = (LoadInfo)e.Result;
             Demo demo = _demoList[info.Name];
             if (demo == null)
@@ -909,6 +915,11 @@ namespace MediaManager.Core
         {
             _decoding = false;
             _frame.Cursor = Cursors.Default;
+            if (e.Error != null)
+            {
+                UpdateTaskState("Decoding failed: " + e.Error.Message, false);
+                return;
+            }
             UpdateDemoInfo((Demo)e.Result);
         }
 
@@ -1001,6 +1012,8 @@ namespace MediaManager.Core
         {
             _decoding = false;
             _frame.Cursor = Cursors.Default;
+            if (e.Error != null)
+                UpdateTaskState("Fragscan failed: " + e.Error.Message, false);
         }
 
         public void StartDemo()
