@@ -91,6 +91,17 @@ namespace MediaManager.Tests
         }
 
         [Theory]
+        [InlineData("\\n\\^1Alpha\\t\\2")]
+        [InlineData("n\\^1Alpha\\t\\2\\")]
+        public void PlayerInfoWithASeparatorAtAnEnd(string info)
+        {
+            Player player = new Player(info);
+
+            Assert.Equal("Alpha", player.CleanName);
+            Assert.Equal(2, player.Team);
+        }
+
+        [Theory]
         [InlineData(new byte[] { 1, 0, 0, 0, 9, 0, 0, 0, 7, 7, 7, 7, 7, 7, 7, 7, 7 })]
         [InlineData(new byte[] { 1, 0, 0, 0, 255, 255, 255, 127, 1, 2, 3 })]
         [InlineData(new byte[] { 0x47, 0x41, 0x52 })]

@@ -116,9 +116,9 @@ namespace ManagedDemoReader
 
         public void UpdatePlayer( string info )
         {
-            string[] values = info.Split(new char[] { '\\' });
+            string[] values = (info.StartsWith("\\") ? info.Substring(1) : info).Split(new char[] { '\\' });
 
-            for (int idx = 0; idx < values.Length; idx += 2 )
+            for (int idx = 0; idx + 1 < values.Length; idx += 2 )
             {
                 string key = values[idx];
                 string val = values[idx + 1];
