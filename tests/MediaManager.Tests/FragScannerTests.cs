@@ -33,6 +33,20 @@ namespace MediaManager.Tests
             Assert.DoesNotContain("was killed by", Scan(4, false));
         }
 
+        [Fact]
+        public void TheSpreeIsTimedFromTheRecordersFirstKill()
+        {
+            Demo demo = new Demo("spree.dm_84", System.IO.Path.GetTempPath());
+            demo.Players.Add(0, new Player("n\\Alpha\\t\\1"));
+            demo.Players.Add(1, new Player("n\\Bravo\\t\\2"));
+            demo.Players.Add(2, new Player("n\\Charlie\\t\\2"));
+            // Bravo's kill comes first; Alpha's three kills lie within 15 seconds
+            foreach (int[] kill in new[] { new[] { 1, 2, 1000 }, new[] { 0, 1, 20000 }, new[] { 0, 2, 25000 }, new[] { 0, 1, 35000 } })
+                demo.FragEvents.Add(new Event { Attacker = kill[0], Victim = kill[1], ServerTime = kill[2], PopupString = "kill at " + kill[2] });
+
+            Assert.Contains("kill at 20000", Library.FragScanner(demo, -1, 3, 30, false));
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]

@@ -199,6 +199,15 @@ namespace MediaManager.Tests
             // The renamed demo is decoded again when shown
             Row(_frame, "renamed.dm_84").Selected = false;
             Show(_frame, _folder, "renamed.dm_84");
+
+            // A file that cannot be deleted stays in the list
+            string path = Path.Combine(_folder, "renamed.dm_84");
+            Chattr("+i", path);
+            Assert.Equal(1, ClickPastMessageBox(_frame.infoPanel1.btnDelete));
+            Chattr("-i", path);
+            Assert.True(_frame.Manager.DemoList.ContainsKey(path));
+            Assert.NotNull(Row(_frame, "renamed.dm_84"));
+
             _frame.infoPanel1.btnDelete.PerformClick();
 
             Assert.False(File.Exists(Path.Combine(_folder, "renamed.dm_84")));

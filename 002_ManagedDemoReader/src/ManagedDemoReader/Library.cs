@@ -43,7 +43,7 @@ namespace ManagedDemoReader
             StringBuilder builder = new StringBuilder();
             bool inFrag = false;
             DemoReader.Parser.firstDamage = -1;
-            string fragPlayer = demo.Players[fragger].CleanName;
+            string fragPlayer = demo.Players.ContainsKey(fragger) ? demo.Players[fragger].CleanName : "unknown";
             bool isPov = demo.ClientNum == fragger;
             int lastFragTime = 0;
 
@@ -68,7 +68,7 @@ namespace ManagedDemoReader
 
                 lastEvent = frag;
 
-                if (!inFrag)
+                if (!inFrag && frag.Attacker == fragger)
                 {
                     lastFragTime = frag.ServerTime;
                     inFrag = true;
