@@ -143,12 +143,15 @@ namespace MediaManager.Tests
         public void FragscanWritesTheSpreesBesideTheDemo()
         {
             _frame = Start(_folder);
-            Row(_frame, "sample_260b.dm_84").Checked = true;
+            _frame.chkSelectAll.Checked = true;
 
             _frame.cmbOption.SelectedIndex = 1;
             _frame.btnRunEvent.PerformClick();
             string scan = Path.Combine(_folder, "sample_260b.dm_84.txt");
-            WaitFor(() => _frame.toolStripStatusLabel.Text == "Fragscanned Demo sample_260b.dm_84");
+            // The garbage demo, which has no recorder, does not stop the scan
+            string last = _frame.demoListView.Items[_frame.demoListView.Items.Count - 1].Text;
+            WaitFor(() => _frame.toolStripStatusLabel.Text == "Fragscanned Demo " + last);
+            Assert.True(File.Exists(Path.Combine(_folder, "other.dm_84.txt")));
 
             Assert.Contains("BravoRenamed was killed by Alpha's MP40", File.ReadAllText(scan));
             Assert.Contains("Local Player was killed | Damage given: 270", File.ReadAllText(scan));

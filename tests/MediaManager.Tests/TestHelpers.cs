@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -91,6 +93,36 @@ namespace MediaManager.Tests
             WaitFor(() => frame.toolStripStatusLabel.Text.StartsWith("Decoded demo: " + name + " in "));
             Pump();
             return frame.Manager.DemoList[Path.Combine(folder, name)];
+        }
+
+        // Clicks the button and closes each message box that it shows; returns how many it showed
+        public static int ClickPastMessageBox(Button button)
+        {
+            int shown = 0;
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                    {
+                        shown++;
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                button.PerformClick();
+            }
+            return shown;
+        }
+
+        // Sets or clears a file's immutable flag, which keeps even root from deleting it
+        public static void Chattr(string flag, string file)
+        {
+            using (Process chattr = Process.Start("chattr", flag + " \"" + file + "\""))
+            {
+                chattr.WaitForExit();
+                Assert.Equal(0, chattr.ExitCode);
+            }
         }
 
         // Raises one of GUIManager's private event handlers, as the control's event would

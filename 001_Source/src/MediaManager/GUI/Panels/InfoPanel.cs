@@ -188,8 +188,14 @@ namespace MediaManager.GUI.Panels {
                 MessageBox.Show("Delete failed, file does not exist");
                 return;
             }
+            try {
+                File.Delete(_demo.DemoFullPath);
+            }
+            catch (Exception exc) {
+                MessageBox.Show("Delete failed, " + exc.Message);
+                return;
+            }
             _manager.DemoList.Remove(_demo.DemoFullPath);
-            File.Delete(_demo.DemoFullPath);
             _demo.ListViewItem.Remove();
             _demo.Dispose();
             _demo = null;
