@@ -50,7 +50,7 @@ internal partial class Module1
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* AllocateStrings(NativeBufferC* allocator, uint count);
+	public unsafe static extern NativeString* AllocateStrings(StringAllocator* allocator, uint count);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]

@@ -103,17 +103,17 @@ internal partial class Module1
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* ConstructString(NativeBufferA* target, NativeBufferA* source);
+	public unsafe static extern NativeString* ConstructString(NativeString* target, NativeString* source);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void DestroyString(NativeBufferA* target);
+	public unsafe static extern void DestroyString(NativeString* target);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern sbyte* GetStringChars(NativeBufferA* target);
+	public unsafe static extern sbyte* GetStringChars(NativeString* target);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -163,12 +163,12 @@ internal partial class Module1
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* ConstructString(NativeBufferA* target);
+	public unsafe static extern NativeString* ConstructString(NativeString* target);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* ConstructString(NativeBufferA* target, sbyte* text);
+	public unsafe static extern NativeString* ConstructString(NativeString* target, sbyte* text);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -243,62 +243,62 @@ internal partial class Module1
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* AssignString(NativeBufferA* target, NativeBufferA* source);
+	public unsafe static extern NativeString* AssignString(NativeString* target, NativeString* source);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* AssignString(NativeBufferA* target, sbyte* text);
+	public unsafe static extern NativeString* AssignString(NativeString* target, sbyte* text);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* AppendString(NativeBufferA* target, NativeBufferA* source);
+	public unsafe static extern NativeString* AppendString(NativeString* target, NativeString* source);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* AppendString(NativeBufferA* target, sbyte* text);
+	public unsafe static extern NativeString* AppendString(NativeString* target, sbyte* text);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* InsertString(NativeBufferA* target, uint position, NativeBufferA* source);
+	public unsafe static extern NativeString* InsertString(NativeString* target, uint position, NativeString* source);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* EraseString(NativeBufferA* target, uint position, uint count);
+	public unsafe static extern NativeString* EraseString(NativeString* target, uint position, uint count);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint GetStringSize(NativeBufferA* target);
+	public unsafe static extern uint GetStringSize(NativeString* target);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint FindString(NativeBufferA* target, NativeBufferA* pattern, uint offset);
+	public unsafe static extern uint FindString(NativeString* target, NativeString* pattern, uint offset);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint FindLastString(NativeBufferA* target, NativeBufferA* pattern, uint offset);
+	public unsafe static extern uint FindLastString(NativeString* target, NativeString* pattern, uint offset);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint FindFirstOfString(NativeBufferA* target, NativeBufferA* pattern, uint offset);
+	public unsafe static extern uint FindFirstOfString(NativeString* target, NativeString* pattern, uint offset);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* SubstringOf(NativeBufferA* target, NativeBufferA* result, uint offset, uint count);
+	public unsafe static extern NativeString* SubstringOf(NativeString* target, NativeString* result, uint offset, uint count);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void SwapStrings(NativeBufferA* target, NativeBufferA* other);
+	public unsafe static extern void SwapStrings(NativeString* target, NativeString* other);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -338,7 +338,7 @@ internal partial class Module1
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern NativeBufferA* ConcatChars(NativeBufferA* target, sbyte* text);
+	public unsafe static extern NativeString* ConcatChars(NativeString* target, sbyte* text);
 
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -372,7 +372,7 @@ internal partial class Module1
 	[DllImport("LibDemoDecode", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void TidyString(NativeBufferA* target);
+	public unsafe static extern void TidyString(NativeString* target);
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsDllMainReasonSet()
@@ -694,12 +694,12 @@ internal partial class Module1
 
 	internal unsafe static sbyte* GetLogicErrorMessage(logic_error* error)
 	{
-		return GetStringChars((NativeBufferA*)((byte*)error + 12));
+		return GetStringChars((NativeString*)((byte*)error + 12));
 	}
 
 	internal unsafe static sbyte* GetRuntimeErrorMessage(runtime_error* error)
 	{
-		return GetStringChars((NativeBufferA*)((byte*)error + 12));
+		return GetStringChars((NativeString*)((byte*)error + 12));
 	}
 
 	internal unsafe static void ReadBits(byte* buf, int* bitofs, uint* value, int count)
@@ -752,25 +752,25 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	internal unsafe static NativeBufferC* AssignBufferC(NativeBufferC* target, NativeBufferC* other)
+	internal unsafe static StringAllocator* AssignStringAllocator(StringAllocator* target, StringAllocator* other)
 	{
 		return target;
 	}
 
 	[SpecialName]
-	internal unsafe static NativeBufferD* AssignBufferD(NativeBufferD* target, NativeBufferD* other)
+	internal unsafe static ChatAllocator* AssignChatAllocator(ChatAllocator* target, ChatAllocator* other)
 	{
 		return target;
 	}
 
 	[SpecialName]
-	internal unsafe static NativeBufferE* AssignBufferE(NativeBufferE* target, NativeBufferE* other)
+	internal unsafe static EventAllocator* AssignEventAllocator(EventAllocator* target, EventAllocator* other)
 	{
 		return target;
 	}
 
 	[SpecialName]
-	internal unsafe static NativeBufferF* AssignBufferF(NativeBufferF* target, NativeBufferF* other)
+	internal unsafe static PlayerAllocator* AssignPlayerAllocator(PlayerAllocator* target, PlayerAllocator* other)
 	{
 		return target;
 	}
@@ -799,13 +799,13 @@ internal partial class Module1
 
 	internal unsafe static void DestroyPlayer(DemoReader.Player* player)
 	{
-		DestroyString((NativeBufferA*)player);
+		DestroyString((NativeString*)player);
 	}
 
 	internal unsafe static void DestroyPlayerEntry(PlayerEntry* entry)
 	{
 		DemoReader.Player* player = (DemoReader.Player*)((byte*)entry + 4);
-		DestroyString((NativeBufferA*)player);
+		DestroyString((NativeString*)player);
 	}
 
 	internal unsafe static int* GetNodeValuePointer(PlayerTreeVal._Node* node)
@@ -988,7 +988,7 @@ internal partial class Module1
 		return holder;
 	}
 
-	internal unsafe static uint GetPlayerAllocatorMaxSize(NativeBufferF* allocator)
+	internal unsafe static uint GetPlayerAllocatorMaxSize(PlayerAllocator* allocator)
 	{
 		return 119304647u;
 	}
@@ -1262,28 +1262,28 @@ internal partial class Module1
 		*(int*)((byte*)list + 4) = 0;
 	}
 
-	internal unsafe static ChatList* InitByteBuffer(ChatList* list)
+	internal unsafe static ChatList* InitChatBuffer(ChatList* list)
 	{
 		*(int*)((byte*)list + 4) = (int)CreateChatListHead(list);
 		*(int*)((byte*)list + 8) = 0;
 		return list;
 	}
 
-	internal unsafe static void DestroyByteBuffer(ChatList* list)
+	internal unsafe static void DestroyChatBuffer(ChatList* list)
 	{
 		ClearChatList(list);
 		delete((void*)(*(int*)((byte*)list + 4)));
 		*(int*)((byte*)list + 4) = 0;
 	}
 
-	internal unsafe static EventList* InitWordBuffer(EventList* list)
+	internal unsafe static EventList* InitEventBuffer(EventList* list)
 	{
 		*(int*)((byte*)list + 4) = (int)CreateEventListHead(list);
 		*(int*)((byte*)list + 8) = 0;
 		return list;
 	}
 
-	internal unsafe static void DestroyWordBuffer(EventList* list)
+	internal unsafe static void DestroyEventBuffer(EventList* list)
 	{
 		ClearEventList(list);
 		delete((void*)(*(int*)((byte*)list + 4)));
@@ -1313,14 +1313,14 @@ internal partial class Module1
 		return (uint)((*(int*)((byte*)vector + 8) - (int)first) / 28);
 	}
 
-	internal unsafe static NativeBufferA* GetGameBufferItem(StringVector* vector, uint position)
+	internal unsafe static NativeString* GetGameBufferItem(StringVector* vector, uint position)
 	{
 		uint first = (uint)(*(int*)((byte*)vector + 4));
 		if (first == 0u || position >= (uint)((*(int*)((byte*)vector + 8) - (int)first) / 28))
 		{
 			_invalid_parameter_noinfo();
 		}
-		return (NativeBufferA*)((int)(position * 28u) + *(int*)((byte*)vector + 4));
+		return (NativeString*)((int)(position * 28u) + *(int*)((byte*)vector + 4));
 	}
 
 	internal unsafe static StringList.Iterator* CreateGameIterator(StringList* list, StringList.Iterator* result)
@@ -1337,12 +1337,12 @@ internal partial class Module1
 		*(int*)((byte*)list + 4) = 0;
 	}
 
-	internal unsafe static StringListAllocator* CreateGameAllocator(StringListAllocator* allocator, NativeBufferC* source)
+	internal unsafe static StringListAllocator* CreateGameAllocator(StringListAllocator* allocator, StringAllocator* source)
 	{
 		return allocator;
 	}
 
-	internal unsafe static NativeBufferC* AssignBufferC(NativeBufferC* target)
+	internal unsafe static StringAllocator* AssignStringAllocator(StringAllocator* target)
 	{
 		return target;
 	}
@@ -1354,19 +1354,19 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void DestroyByteList(ChatList* list)
+	internal unsafe static void DestroyChatList(ChatList* list)
 	{
 		ClearChatList(list);
 		delete((void*)(*(int*)((byte*)list + 4)));
 		*(int*)((byte*)list + 4) = 0;
 	}
 
-	internal unsafe static ChatListAllocator* CreateChatAllocator(ChatListAllocator* allocator, NativeBufferD* source)
+	internal unsafe static ChatListAllocator* CreateChatAllocator(ChatListAllocator* allocator, ChatAllocator* source)
 	{
 		return allocator;
 	}
 
-	internal unsafe static NativeBufferD* AssignBufferD(NativeBufferD* target)
+	internal unsafe static ChatAllocator* AssignChatAllocator(ChatAllocator* target)
 	{
 		return target;
 	}
@@ -1378,17 +1378,17 @@ internal partial class Module1
 		*(int*)((byte*)list + 4) = 0;
 	}
 
-	internal unsafe static EventListAllocator* CreateEventAllocator(EventListAllocator* allocator, NativeBufferE* source)
+	internal unsafe static EventListAllocator* CreateEventAllocator(EventListAllocator* allocator, EventAllocator* source)
 	{
 		return allocator;
 	}
 
-	internal unsafe static NativeBufferE* AssignBufferE(NativeBufferE* target)
+	internal unsafe static EventAllocator* AssignEventAllocator(EventAllocator* target)
 	{
 		return target;
 	}
 
-	internal unsafe static PlayerMap* InitNodeList(PlayerMap* map, KeyCompare* compare, NativeBufferF* allocator)
+	internal unsafe static PlayerMap* InitNodeList(PlayerMap* map, KeyCompare* compare, PlayerAllocator* allocator)
 	{
 		PlayerTreeVal._Node* head = CreatePlayerTreeHead(map);
 		*(int*)((byte*)map + 4) = (int)head;
@@ -1400,7 +1400,7 @@ internal partial class Module1
 		return map;
 	}
 
-	internal unsafe static NativeBufferF* AssignBufferF(NativeBufferF* target)
+	internal unsafe static PlayerAllocator* AssignPlayerAllocator(PlayerAllocator* target)
 	{
 		return target;
 	}
@@ -1417,7 +1417,7 @@ internal partial class Module1
 
 	internal unsafe static StringVectorIterator* GetStringVectorEnd(StringVector* vector, StringVectorIterator* result)
 	{
-		NativeBufferA* last = (NativeBufferA*)(*(int*)((byte*)vector + 8));
+		NativeString* last = (NativeString*)(*(int*)((byte*)vector + 8));
 		*(int*)result = 0;
 		if ((uint)(*(int*)((byte*)vector + 4)) > (uint)last)
 		{
@@ -1442,7 +1442,7 @@ internal partial class Module1
 		{
 			ThrowLengthError();
 		}
-		NativeBufferA* first = AllocateStrings((NativeBufferC*)vector, capacity);
+		NativeString* first = AllocateStrings((StringAllocator*)vector, capacity);
 		*(int*)((byte*)vector + 4) = (int)first;
 		*(int*)((byte*)vector + 8) = (int)first;
 		*(int*)((byte*)vector + 12) = (int)((byte*)first + (int)capacity * 28);
@@ -1454,12 +1454,12 @@ internal partial class Module1
 		uint first = (uint)(*(int*)((byte*)vector + 4));
 		if (first != 0u)
 		{
-			NativeBufferA* last = (NativeBufferA*)(*(int*)((byte*)vector + 8));
-			NativeBufferA* item = (NativeBufferA*)first;
+			NativeString* last = (NativeString*)(*(int*)((byte*)vector + 8));
+			NativeString* item = (NativeString*)first;
 			while (item != last)
 			{
 				DestroyString(item);
-				item = (NativeBufferA*)((byte*)item + 28);
+				item = (NativeString*)((byte*)item + 28);
 			}
 			delete((void*)(*(int*)((byte*)vector + 4)));
 		}
@@ -1468,7 +1468,7 @@ internal partial class Module1
 		*(int*)((byte*)vector + 12) = 0;
 	}
 
-	internal unsafe static StringVectorAllocator* CreateVectorAllocator(StringVectorAllocator* allocator, NativeBufferC* source)
+	internal unsafe static StringVectorAllocator* CreateVectorAllocator(StringVectorAllocator* allocator, StringAllocator* source)
 	{
 		return allocator;
 	}
@@ -1483,12 +1483,12 @@ internal partial class Module1
 		return (StringListVal._Node**)((byte*)node + 4);
 	}
 
-	internal unsafe static StringNodeAllocatorBase* CreateStringNodeAllocatorBase(StringNodeAllocatorBase* allocator, NativeBufferC* source)
+	internal unsafe static StringNodeAllocatorBase* CreateStringNodeAllocatorBase(StringNodeAllocatorBase* allocator, StringAllocator* source)
 	{
 		return allocator;
 	}
 
-	internal unsafe static void DeallocateStrings(NativeBufferC* allocator, NativeBufferA* block, uint count)
+	internal unsafe static void DeallocateStrings(StringAllocator* allocator, NativeString* block, uint count)
 	{
 		delete((void*)block);
 	}
@@ -1520,7 +1520,7 @@ internal partial class Module1
 		return (ChatListVal._Node**)((byte*)node + 4);
 	}
 
-	internal unsafe static ChatNodeAllocatorBase* CreateChatNodeAllocatorBase(ChatNodeAllocatorBase* allocator, NativeBufferD* source)
+	internal unsafe static ChatNodeAllocatorBase* CreateChatNodeAllocatorBase(ChatNodeAllocatorBase* allocator, ChatAllocator* source)
 	{
 		return allocator;
 	}
@@ -1552,7 +1552,7 @@ internal partial class Module1
 		return (EventListVal._Node**)((byte*)node + 4);
 	}
 
-	internal unsafe static EventNodeAllocatorBase* CreateEventNodeAllocatorBase(EventNodeAllocatorBase* allocator, NativeBufferE* source)
+	internal unsafe static EventNodeAllocatorBase* CreateEventNodeAllocatorBase(EventNodeAllocatorBase* allocator, EventAllocator* source)
 	{
 		return allocator;
 	}
@@ -1574,7 +1574,7 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static PlayerTreeBase* InitPlayerTreeBase(PlayerTreeBase* tree, KeyCompare* compare, NativeBufferF* allocator)
+	internal unsafe static PlayerTreeBase* InitPlayerTreeBase(PlayerTreeBase* tree, KeyCompare* compare, PlayerAllocator* allocator)
 	{
 		return tree;
 	}
@@ -1585,7 +1585,7 @@ internal partial class Module1
 
 	internal unsafe static StringVectorIterator* GetStringVectorBegin(StringVector* vector, StringVectorIterator* result)
 	{
-		NativeBufferA* first = (NativeBufferA*)(*(int*)((byte*)vector + 4));
+		NativeString* first = (NativeString*)(*(int*)((byte*)vector + 4));
 		*(int*)result = 0;
 		if ((uint)first > (uint)(*(int*)((byte*)vector + 8)))
 		{
@@ -1601,13 +1601,13 @@ internal partial class Module1
 		return 153391689u;
 	}
 
-	internal unsafe static void DestroyStringRange(StringVector* vector, NativeBufferA* first, NativeBufferA* last)
+	internal unsafe static void DestroyStringRange(StringVector* vector, NativeString* first, NativeString* last)
 	{
-		NativeBufferA* item = first;
+		NativeString* item = first;
 		while (item != last)
 		{
 			DestroyString(item);
-			item = (NativeBufferA*)((byte*)item + 28);
+			item = (NativeString*)((byte*)item + 28);
 		}
 	}
 
@@ -1645,7 +1645,7 @@ internal partial class Module1
 		return (ChatListVal._Node*)(*(int*)((byte*)iterator + 4));
 	}
 
-	internal unsafe static StringVectorIterator* ConstructStringVectorIterator(StringVectorIterator* iterator, NativeBufferA* item, _Container_base* vector)
+	internal unsafe static StringVectorIterator* ConstructStringVectorIterator(StringVectorIterator* iterator, NativeString* item, _Container_base* vector)
 	{
 		*(int*)iterator = 0;
 		if (vector == null || (uint)(*(int*)((byte*)vector + 4)) > (uint)item || (uint)item > (uint)(*(int*)((byte*)vector + 8)))
@@ -1667,9 +1667,9 @@ internal partial class Module1
 		return (*(int*)((byte*)left + 4) - *(int*)((byte*)right + 4)) / 28;
 	}
 
-	internal unsafe static NativeBufferA* GetStringNodeValue(StringListVal._Node* node)
+	internal unsafe static NativeString* GetStringNodeValue(StringListVal._Node* node)
 	{
-		return (NativeBufferA*)((byte*)node + 8);
+		return (NativeString*)((byte*)node + 8);
 	}
 
 	internal unsafe static uint GetStringListMaxSize(StringList* list)
@@ -1677,12 +1677,12 @@ internal partial class Module1
 		return 153391689u;
 	}
 
-	internal unsafe static StringListVal* CreateStringListBase(StringListVal* list, NativeBufferC* allocator)
+	internal unsafe static StringListVal* CreateStringListBase(StringListVal* list, StringAllocator* allocator)
 	{
 		return list;
 	}
 
-	internal unsafe static void ConstructStringAt(NativeBufferC* allocator, NativeBufferA* target, NativeBufferA* value)
+	internal unsafe static void ConstructStringAt(StringAllocator* allocator, NativeString* target, NativeString* value)
 	{
 		bool constructed = false;
 		try
@@ -1702,14 +1702,14 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static uint GetStringAllocatorMaxSize(NativeBufferC* allocator)
+	internal unsafe static uint GetStringAllocatorMaxSize(StringAllocator* allocator)
 	{
 		return 153391689u;
 	}
 
 	internal unsafe static void DestroyStringNodeValue(StringNodeAllocator* allocator, StringListVal._Node* node)
 	{
-		DestroyString((NativeBufferA*)((byte*)node + 8));
+		DestroyString((NativeString*)((byte*)node + 8));
 	}
 
 	internal unsafe static DemoReader.ChatMessage* GetChatNodeValue(ChatListVal._Node* node)
@@ -1722,12 +1722,12 @@ internal partial class Module1
 		return 29020049u;
 	}
 
-	internal unsafe static ChatListVal* CreateChatListBase(ChatListVal* list, NativeBufferD* allocator)
+	internal unsafe static ChatListVal* CreateChatListBase(ChatListVal* list, ChatAllocator* allocator)
 	{
 		return list;
 	}
 
-	internal unsafe static void ConstructChatMessageAt(NativeBufferD* allocator, DemoReader.ChatMessage* target, DemoReader.ChatMessage* value)
+	internal unsafe static void ConstructChatMessageAt(ChatAllocator* allocator, DemoReader.ChatMessage* target, DemoReader.ChatMessage* value)
 	{
 		bool constructed = false;
 		try
@@ -1752,7 +1752,7 @@ internal partial class Module1
 		DestroyChatMessage((DemoReader.ChatMessage*)((byte*)node + 8));
 	}
 
-	internal unsafe static EventListVal* CreateEventListBase(EventListVal* list, NativeBufferE* allocator)
+	internal unsafe static EventListVal* CreateEventListBase(EventListVal* list, EventAllocator* allocator)
 	{
 		return list;
 	}
@@ -1762,7 +1762,7 @@ internal partial class Module1
 		DestroyEvent((DemoReader.Event*)((byte*)node + 8));
 	}
 
-	internal unsafe static PlayerTreeComparator* InitPlayerTreeComparator(PlayerTreeComparator* tree, KeyCompare* compare, NativeBufferF* allocator)
+	internal unsafe static PlayerTreeComparator* InitPlayerTreeComparator(PlayerTreeComparator* tree, KeyCompare* compare, PlayerAllocator* allocator)
 	{
 		return tree;
 	}
@@ -1802,7 +1802,7 @@ internal partial class Module1
 		return *(int*)((byte*)left + 4) != *(int*)((byte*)right + 4);
 	}
 
-	internal unsafe static StringVectorConstIterator* ConstructStringVectorConstIterator(StringVectorConstIterator* iterator, NativeBufferA* item, _Container_base* vector)
+	internal unsafe static StringVectorConstIterator* ConstructStringVectorConstIterator(StringVectorConstIterator* iterator, NativeString* item, _Container_base* vector)
 	{
 		*(int*)iterator = 0;
 		if (vector == null || (uint)(*(int*)((byte*)vector + 4)) > (uint)item || (uint)item > (uint)(*(int*)((byte*)vector + 8)))
@@ -1842,7 +1842,7 @@ internal partial class Module1
 		return holder;
 	}
 
-	internal unsafe static uint GetChatAllocatorMaxSize(NativeBufferD* allocator)
+	internal unsafe static uint GetChatAllocatorMaxSize(ChatAllocator* allocator)
 	{
 		return 29020049u;
 	}
@@ -1865,7 +1865,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static PlayerTreeVal* InitPlayerTreeVal(PlayerTreeVal* tree, KeyCompare* compare, NativeBufferF* allocator)
+	internal unsafe static PlayerTreeVal* InitPlayerTreeVal(PlayerTreeVal* tree, KeyCompare* compare, PlayerAllocator* allocator)
 	{
 		return tree;
 	}
@@ -1874,7 +1874,7 @@ internal partial class Module1
 	{
 		PlayerEntry* entry = (PlayerEntry*)((byte*)node + 12);
 		DemoReader.Player* player = (DemoReader.Player*)((byte*)entry + 4);
-		DestroyString((NativeBufferA*)player);
+		DestroyString((NativeString*)player);
 	}
 
 	internal unsafe static void ConstructPlayerNodeLink(PlayerLinkAllocator* allocator, PlayerTreeVal._Node** target, PlayerTreeVal._Node** value)
@@ -1890,7 +1890,7 @@ internal partial class Module1
 		return traits;
 	}
 
-	internal unsafe static StringLinkAllocator* CreateStringLinkAllocator(StringLinkAllocator* allocator, NativeBufferC* source)
+	internal unsafe static StringLinkAllocator* CreateStringLinkAllocator(StringLinkAllocator* allocator, StringAllocator* source)
 	{
 		return allocator;
 	}
@@ -1907,7 +1907,7 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static ChatLinkAllocator* CreateChatLinkAllocator(ChatLinkAllocator* allocator, NativeBufferD* source)
+	internal unsafe static ChatLinkAllocator* CreateChatLinkAllocator(ChatLinkAllocator* allocator, ChatAllocator* source)
 	{
 		return allocator;
 	}
@@ -1924,7 +1924,7 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static EventLinkAllocator* CreateEventLinkAllocator(EventLinkAllocator* allocator, NativeBufferE* source)
+	internal unsafe static EventLinkAllocator* CreateEventLinkAllocator(EventLinkAllocator* allocator, EventAllocator* source)
 	{
 		return allocator;
 	}
@@ -1945,49 +1945,49 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static void DestroyStrings(NativeBufferA* first, NativeBufferA* last, NativeBufferC* allocator)
+	internal unsafe static void DestroyStrings(NativeString* first, NativeString* last, StringAllocator* allocator)
 	{
-		NativeBufferA* item = first;
+		NativeString* item = first;
 		while (item != last)
 		{
 			DestroyString(item);
-			item = (NativeBufferA*)((byte*)item + 28);
+			item = (NativeString*)((byte*)item + 28);
 		}
 	}
 
-	internal unsafe static void FillStrings(NativeBufferA* first, NativeBufferA* last, NativeBufferA* value)
+	internal unsafe static void FillStrings(NativeString* first, NativeString* last, NativeString* value)
 	{
-		NativeBufferA* item = first;
+		NativeString* item = first;
 		while (item != last)
 		{
 			AssignString(item, value);
-			item = (NativeBufferA*)((byte*)item + 28);
+			item = (NativeString*)((byte*)item + 28);
 		}
 	}
 
-	internal unsafe static NativeBufferA* MoveStringsBackward(NativeBufferA* first, NativeBufferA* last, NativeBufferA* dest)
+	internal unsafe static NativeString* MoveStringsBackward(NativeString* first, NativeString* last, NativeString* dest)
 	{
-		NativeBufferA* result = (NativeBufferA*)((byte*)dest - ((byte*)last - (byte*)first) / 28 * 28);
-		NativeBufferA* item = last;
+		NativeString* result = (NativeString*)((byte*)dest - ((byte*)last - (byte*)first) / 28 * 28);
+		NativeString* item = last;
 		if (first != last)
 		{
 			int delta = (int)((byte*)dest - (byte*)last);
 			do
 			{
-				item = (NativeBufferA*)((byte*)item - 28);
-				SwapStrings((NativeBufferA*)((byte*)item + delta), item);
+				item = (NativeString*)((byte*)item - 28);
+				SwapStrings((NativeString*)((byte*)item + delta), item);
 			}
 			while (item != first);
 		}
 		return result;
 	}
 
-	internal unsafe static StringNodeAllocator* CreateStringNodeAllocatorFrom(StringNodeAllocator* allocator, NativeBufferC* source)
+	internal unsafe static StringNodeAllocator* CreateStringNodeAllocatorFrom(StringNodeAllocator* allocator, StringAllocator* source)
 	{
 		return allocator;
 	}
 
-	internal unsafe static void ConstructStringCopy(NativeBufferA* target, NativeBufferA* value)
+	internal unsafe static void ConstructStringCopy(NativeString* target, NativeString* value)
 	{
 		bool constructed = false;
 		try
@@ -2009,10 +2009,10 @@ internal partial class Module1
 
 	internal unsafe static void DestroyStringNodeEntry(StringListVal._Node* node)
 	{
-		DestroyString((NativeBufferA*)((byte*)node + 8));
+		DestroyString((NativeString*)((byte*)node + 8));
 	}
 
-	internal unsafe static ChatNodeAllocator* CreateChatNodeAllocatorFrom(ChatNodeAllocator* allocator, NativeBufferD* source)
+	internal unsafe static ChatNodeAllocator* CreateChatNodeAllocatorFrom(ChatNodeAllocator* allocator, ChatAllocator* source)
 	{
 		return allocator;
 	}
@@ -2042,7 +2042,7 @@ internal partial class Module1
 		DestroyChatMessage((DemoReader.ChatMessage*)((byte*)node + 8));
 	}
 
-	internal unsafe static EventNodeAllocator* CreateEventNodeAllocatorFrom(EventNodeAllocator* allocator, NativeBufferE* source)
+	internal unsafe static EventNodeAllocator* CreateEventNodeAllocatorFrom(EventNodeAllocator* allocator, EventAllocator* source)
 	{
 		return allocator;
 	}
@@ -2059,12 +2059,12 @@ internal partial class Module1
 		*right = value;
 	}
 
-	internal unsafe static PlayerLinkAllocator* CreatePlayerLinkAllocator(PlayerLinkAllocator* allocator, NativeBufferF* source)
+	internal unsafe static PlayerLinkAllocator* CreatePlayerLinkAllocator(PlayerLinkAllocator* allocator, PlayerAllocator* source)
 	{
 		return allocator;
 	}
 
-	internal unsafe static PlayerNodeAllocator* CreatePlayerNodeAllocator(PlayerNodeAllocator* allocator, NativeBufferF* source)
+	internal unsafe static PlayerNodeAllocator* CreatePlayerNodeAllocator(PlayerNodeAllocator* allocator, PlayerAllocator* source)
 	{
 		return allocator;
 	}
@@ -2073,7 +2073,7 @@ internal partial class Module1
 	{
 		PlayerEntry* entry = (PlayerEntry*)((byte*)node + 12);
 		DemoReader.Player* player = (DemoReader.Player*)((byte*)entry + 4);
-		DestroyString((NativeBufferA*)player);
+		DestroyString((NativeString*)player);
 	}
 
 	internal unsafe static void StorePlayerNodeLink(PlayerTreeVal._Node** target, PlayerTreeVal._Node** value)
@@ -2086,7 +2086,7 @@ internal partial class Module1
 
 	internal unsafe static void* DeleteStringNode(StringListVal._Node* node, uint flags)
 	{
-		DestroyString((NativeBufferA*)((byte*)node + 8));
+		DestroyString((NativeString*)((byte*)node + 8));
 		if ((flags & 1u) != 0u)
 		{
 			delete((void*)node);
@@ -2118,7 +2118,7 @@ internal partial class Module1
 	{
 		PlayerEntry* entry = (PlayerEntry*)((byte*)node + 12);
 		DemoReader.Player* player = (DemoReader.Player*)((byte*)entry + 4);
-		DestroyString((NativeBufferA*)player);
+		DestroyString((NativeString*)player);
 		if ((flags & 1u) != 0u)
 		{
 			delete((void*)node);
@@ -2128,7 +2128,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyStringNode(StringListVal._Node* node)
 	{
-		DestroyString((NativeBufferA*)((byte*)node + 8));
+		DestroyString((NativeString*)((byte*)node + 8));
 	}
 
 	internal unsafe static void DestroyChatNode(ChatListVal._Node* node)
@@ -2145,91 +2145,91 @@ internal partial class Module1
 	{
 		PlayerEntry* entry = (PlayerEntry*)((byte*)node + 12);
 		DemoReader.Player* player = (DemoReader.Player*)((byte*)entry + 4);
-		DestroyString((NativeBufferA*)player);
+		DestroyString((NativeString*)player);
 	}
 
-	internal unsafe static _Nonscalar_ptr_iterator_tag GetPointerCategory(NativeBufferA** first, NativeBufferA** last)
+	internal unsafe static _Nonscalar_ptr_iterator_tag GetPointerCategory(NativeString** first, NativeString** last)
 	{
 		return default(_Nonscalar_ptr_iterator_tag);
 	}
 
-	internal unsafe static void DestroyStrings(NativeBufferA* first, NativeBufferA* last, NativeBufferC* allocator, _Nonscalar_ptr_iterator_tag category)
+	internal unsafe static void DestroyStrings(NativeString* first, NativeString* last, StringAllocator* allocator, _Nonscalar_ptr_iterator_tag category)
 	{
 		while (first != last)
 		{
 			DestroyString(first);
-			first = (NativeBufferA*)((byte*)first + 28);
+			first = (NativeString*)((byte*)first + 28);
 		}
 	}
 
-	internal unsafe static NativeBufferA* UnwrapStringPointer(NativeBufferA** iterator)
+	internal unsafe static NativeString* UnwrapStringPointer(NativeString** iterator)
 	{
-		return (NativeBufferA*)(*(int*)iterator);
+		return (NativeString*)(*(int*)iterator);
 	}
 
-	internal unsafe static void FillStringRange(NativeBufferA* first, NativeBufferA* last, NativeBufferA* value)
+	internal unsafe static void FillStringRange(NativeString* first, NativeString* last, NativeString* value)
 	{
 		while (first != last)
 		{
 			AssignString(first, value);
-			first = (NativeBufferA*)((byte*)first + 28);
+			first = (NativeString*)((byte*)first + 28);
 		}
 	}
 
-	internal unsafe static random_access_iterator_tag* GetIteratorCategory(random_access_iterator_tag* category, NativeBufferA** first, NativeBufferA** last)
+	internal unsafe static random_access_iterator_tag* GetIteratorCategory(random_access_iterator_tag* category, NativeString** first, NativeString** last)
 	{
 		return category;
 	}
 
-	internal unsafe static _Swap_move_tag GetMoveCategory(NativeBufferA** iterator)
+	internal unsafe static _Swap_move_tag GetMoveCategory(NativeString** iterator)
 	{
 		return default(_Swap_move_tag);
 	}
 
-	internal unsafe static NativeBufferA* MoveStringsBackwardChecked(NativeBufferA* first, NativeBufferA* last, NativeBufferA* dest, random_access_iterator_tag category, _Swap_move_tag moveCategory, _Range_checked_iterator_tag checkedCategory)
+	internal unsafe static NativeString* MoveStringsBackwardChecked(NativeString* first, NativeString* last, NativeString* dest, random_access_iterator_tag category, _Swap_move_tag moveCategory, _Range_checked_iterator_tag checkedCategory)
 	{
-		NativeBufferA* result = (NativeBufferA*)((byte*)dest - ((byte*)last - (byte*)first) / 28 * 28);
-		NativeBufferA* item = last;
+		NativeString* result = (NativeString*)((byte*)dest - ((byte*)last - (byte*)first) / 28 * 28);
+		NativeString* item = last;
 		if (first != last)
 		{
 			int delta = (int)((byte*)dest - (byte*)last);
 			do
 			{
-				item = (NativeBufferA*)((byte*)item - 28);
-				SwapStrings((NativeBufferA*)((byte*)item + delta), item);
+				item = (NativeString*)((byte*)item - 28);
+				SwapStrings((NativeString*)((byte*)item + delta), item);
 			}
 			while (item != first);
 		}
 		return result;
 	}
 
-	internal unsafe static void DestroyStringWith(NativeBufferC* allocator, NativeBufferA* target)
+	internal unsafe static void DestroyStringWith(StringAllocator* allocator, NativeString* target)
 	{
 		DestroyString(target);
 	}
 
-	internal unsafe static NativeBufferA* UnwrapStringPointer(NativeBufferA** iterator, _Unchanged_checked_iterator_base_type_tag category)
+	internal unsafe static NativeString* UnwrapStringPointer(NativeString** iterator, _Unchanged_checked_iterator_base_type_tag category)
 	{
-		return (NativeBufferA*)(*(int*)iterator);
+		return (NativeString*)(*(int*)iterator);
 	}
 
-	internal unsafe static NativeBufferA* CopyStringsBackward(NativeBufferA* first, NativeBufferA* last, NativeBufferA* dest, forward_iterator_tag category, _Swap_move_tag moveCategory, _Range_checked_iterator_tag checkedCategory)
+	internal unsafe static NativeString* CopyStringsBackward(NativeString* first, NativeString* last, NativeString* dest, forward_iterator_tag category, _Swap_move_tag moveCategory, _Range_checked_iterator_tag checkedCategory)
 	{
 		while (last != first)
 		{
-			last = (NativeBufferA*)((byte*)last - 28);
-			dest = (NativeBufferA*)((byte*)dest - 28);
+			last = (NativeString*)((byte*)last - 28);
+			dest = (NativeString*)((byte*)dest - 28);
 			SwapStrings(dest, last);
 		}
 		return dest;
 	}
 
-	internal unsafe static void DestroyStringValue(NativeBufferA* target)
+	internal unsafe static void DestroyStringValue(NativeString* target)
 	{
 		DestroyString(target);
 	}
 
-	internal unsafe static void* DeleteString(NativeBufferA* target, uint flags)
+	internal unsafe static void* DeleteString(NativeString* target, uint flags)
 	{
 		DestroyString(target);
 		if ((flags & 1u) != 0u)
@@ -2239,7 +2239,7 @@ internal partial class Module1
 		return target;
 	}
 
-	internal unsafe static void SwapStringValues(NativeBufferA* left, NativeBufferA* right)
+	internal unsafe static void SwapStringValues(NativeString* left, NativeString* right)
 	{
 		SwapStrings(left, right);
 	}
@@ -2480,7 +2480,7 @@ internal partial class Module1
 		return 32537631u;
 	}
 
-	internal unsafe static void ConstructEventAt(NativeBufferE* allocator, DemoReader.Event* target, DemoReader.Event* value)
+	internal unsafe static void ConstructEventAt(EventAllocator* allocator, DemoReader.Event* target, DemoReader.Event* value)
 	{
 		bool constructed = false;
 		try
@@ -2529,22 +2529,22 @@ internal partial class Module1
 		return holder;
 	}
 
-	internal unsafe static uint GetEventAllocatorMaxSize(NativeBufferE* allocator)
+	internal unsafe static uint GetEventAllocatorMaxSize(EventAllocator* allocator)
 	{
 		return 32537631u;
 	}
 
-	internal unsafe static NativeBufferA* CopyStrings(NativeBufferA* first, NativeBufferA* last, NativeBufferA* dest)
+	internal unsafe static NativeString* CopyStrings(NativeString* first, NativeString* last, NativeString* dest)
 	{
-		NativeBufferA* result = (NativeBufferA*)((byte*)dest + ((byte*)last - (byte*)first) / 28 * 28);
-		NativeBufferA* item = first;
+		NativeString* result = (NativeString*)((byte*)dest + ((byte*)last - (byte*)first) / 28 * 28);
+		NativeString* item = first;
 		if (first != last)
 		{
 			int delta = (int)((byte*)dest - (byte*)first);
 			do
 			{
-				AssignString((NativeBufferA*)((byte*)item + delta), item);
-				item = (NativeBufferA*)((byte*)item + 28);
+				AssignString((NativeString*)((byte*)item + delta), item);
+				item = (NativeString*)((byte*)item + 28);
 			}
 			while (item != last);
 		}
@@ -2571,30 +2571,30 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static NativeBufferA* CopyStringsChecked(NativeBufferA* first, NativeBufferA* last, NativeBufferA* dest, random_access_iterator_tag category, _Nonscalar_ptr_iterator_tag pointerCategory, _Range_checked_iterator_tag checkedCategory)
+	internal unsafe static NativeString* CopyStringsChecked(NativeString* first, NativeString* last, NativeString* dest, random_access_iterator_tag category, _Nonscalar_ptr_iterator_tag pointerCategory, _Range_checked_iterator_tag checkedCategory)
 	{
-		NativeBufferA* result = (NativeBufferA*)((byte*)dest + ((byte*)last - (byte*)first) / 28 * 28);
-		NativeBufferA* item = first;
+		NativeString* result = (NativeString*)((byte*)dest + ((byte*)last - (byte*)first) / 28 * 28);
+		NativeString* item = first;
 		if (first != last)
 		{
 			int delta = (int)((byte*)dest - (byte*)first);
 			do
 			{
-				AssignString((NativeBufferA*)((byte*)item + delta), item);
-				item = (NativeBufferA*)((byte*)item + 28);
+				AssignString((NativeString*)((byte*)item + delta), item);
+				item = (NativeString*)((byte*)item + 28);
 			}
 			while (item != last);
 		}
 		return result;
 	}
 
-	internal unsafe static NativeBufferA* CopyStringsForward(NativeBufferA* first, NativeBufferA* last, NativeBufferA* dest, forward_iterator_tag category, _Nonscalar_ptr_iterator_tag pointerCategory, _Range_checked_iterator_tag checkedCategory)
+	internal unsafe static NativeString* CopyStringsForward(NativeString* first, NativeString* last, NativeString* dest, forward_iterator_tag category, _Nonscalar_ptr_iterator_tag pointerCategory, _Range_checked_iterator_tag checkedCategory)
 	{
 		while (first != last)
 		{
 			AssignString(dest, first);
-			dest = (NativeBufferA*)((byte*)dest + 28);
-			first = (NativeBufferA*)((byte*)first + 28);
+			dest = (NativeString*)((byte*)dest + 28);
+			first = (NativeString*)((byte*)first + 28);
 		}
 		return dest;
 	}

@@ -4,12 +4,12 @@ using System.Runtime.CompilerServices;
 // Their fields are read by offset in Module1, so they are declared here without members.
 namespace NativeLayout
 {
-	internal struct NativeBufferA { }
+	internal struct NativeString { }
 	internal struct NativeBufferB { }
-	internal struct NativeBufferC { }
-	internal struct NativeBufferD { }
-	internal struct NativeBufferE { }
-	internal struct NativeBufferF { }
+	internal struct StringAllocator { }
+	internal struct ChatAllocator { }
+	internal struct EventAllocator { }
+	internal struct PlayerAllocator { }
 	internal struct NativeBufferG { }
 	internal struct NativeHandleBlock { }
 	internal struct ThreadSlot { }
