@@ -37,32 +37,32 @@ namespace ManagedDemoReader
 
         public static int CalcCheckSum(string fileName)
         {
-            int num = 0;
+            int checksum = 0;
 
             StreamReader reader = File.OpenText( fileName );
 
-            int num2 = reader.Read();
+            int character = reader.Read();
 
-            while (num2 != -1)
+            while (character != -1)
             {
-                if ((num & 1) > 0)
+                if ((checksum & 1) > 0)
                 {
-                    num = (num >> 1) + 0x8000;
+                    checksum = (checksum >> 1) + 0x8000;
                 }
                 else
                 {
-                    num = num >> 1;
+                    checksum = checksum >> 1;
                 }
-                num = (num2 + num) & 0xffff;
-                num2 = reader.Read();
+                checksum = (character + checksum) & 0xffff;
+                character = reader.Read();
             }
 
             reader.Close();
 
             if (reader != null)
-                ((IDisposable)reader).Dispose();
+                reader.Dispose();
 
-            return num;
+            return checksum;
         }
 
         #endregion
