@@ -227,8 +227,7 @@ namespace ManagedDemoReader
         {
             get
             {
-                string buf = newDemoName;
-                return Path.Combine(path, buf);
+                return Path.Combine(path, newDemoName);
             }
         }
 
@@ -256,7 +255,7 @@ namespace ManagedDemoReader
             get { return GetConfigValue("mapname"); }
         }
 
-        public ValueType DemoDate
+        public DateTime DemoDate
         {
             get
             {
@@ -444,9 +443,7 @@ namespace ManagedDemoReader
                 item.ImageIndex = 0;
                 item.Text = name;
 
-                string comm = comment;
-
-                item.SubItems.Add(comm);
+                item.SubItems.Add(comment);
 
                 return item;
             }

@@ -17,12 +17,9 @@ namespace ManagedDemoReader
 
         public static string MakeValidPath(string name)
         {
-            string temp = "";
-            string temp2 = "_";
-
-            return name.Replace("\\", temp).Replace("/", temp).Replace(":", temp).Replace(" ", temp2).Replace("*", temp2).Replace("<", temp)
-           .Replace(">", temp).Replace("|", temp).Replace("?", temp).Replace("(", temp).Replace(")", temp).Replace("[", temp).Replace("]", temp)
-           .Replace("@", temp).Replace(";", temp2).Replace("\"", temp);
+            return name.Replace("\\", "").Replace("/", "").Replace(":", "").Replace(" ", "_").Replace("*", "_").Replace("<", "")
+           .Replace(">", "").Replace("|", "").Replace("?", "").Replace("(", "").Replace(")", "").Replace("[", "").Replace("]", "")
+           .Replace("@", "").Replace(";", "_").Replace("\"", "");
         }
 
         public static string CleanString( string token )

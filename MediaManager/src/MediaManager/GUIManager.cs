@@ -527,8 +527,6 @@ namespace MediaManager.Core
                 {
                     if (Library.IsValidFilePath(finfo.FullName))
                     {
-                        Demo demoHolder = new Demo(finfo.Name, finfo.DirectoryName);
-
                         if (_demoList.ContainsKey(finfo.FullName))
                         {
                             Demo demo = _demoList[finfo.FullName];
