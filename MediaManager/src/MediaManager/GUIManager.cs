@@ -347,7 +347,7 @@ namespace MediaManager.Core
                 demoKey = k;
             }
 
-            public string Name
+            public string DemoKey
             {
                 get { return demoKey; }
             }
@@ -732,7 +732,7 @@ namespace MediaManager.Core
                 return;
             }
             LoadInfo info = (LoadInfo)e.Result;
-            Demo demo = _demoList[info.Name];
+            Demo demo = _demoList[info.DemoKey];
             if (demo == null)
             {
                 _decoding = false;
@@ -749,7 +749,7 @@ namespace MediaManager.Core
         private void DoDecodeDemo(object sender, DoWorkEventArgs e)
         {
             LoadInfo info = (LoadInfo)e.Argument;
-            Demo demo = _demoList[info.Name];
+            Demo demo = _demoList[info.DemoKey];
             if (demo == null)
             {
                 _decoding = false;
