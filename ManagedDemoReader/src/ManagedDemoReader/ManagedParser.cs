@@ -72,7 +72,7 @@ namespace ManagedDemoReader
             if (disposing)
             {
                 // Dispose unmanaged resources
-                Module1.delete((void*)Module1.nativeParser);
+                NativeModule.delete(NativeModule.nativeParser);
             }
         }
 

@@ -162,7 +162,7 @@ namespace ManagedDemoReader
 
         public MessageReader(byte[] buffer, int len)
         {
-            // Padding: Module1.ReadBits may look at the byte after the last one it needs
+            // Padding: NativeModule.ReadBits may look at the byte after the last one it needs
             data = new byte[len + 8];
             Array.Copy(buffer, data, len);
             length = len;
@@ -180,7 +180,7 @@ namespace ManagedDemoReader
             int pos = bit;
             fixed (byte* p = data)
             {
-                Module1.ReadBits(p + (pos >> 3), &pos, &value, count);
+                NativeModule.ReadBits(p + (pos >> 3), &pos, &value, count);
             }
             bit = pos;
             if ((bit >> 3) > length)

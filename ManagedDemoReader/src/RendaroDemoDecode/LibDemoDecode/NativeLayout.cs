@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 
-// Layouts of the native C++ types that Module1 reaches only through pointers and byte offsets.
-// Their fields are read by offset in Module1, so they are declared here without members.
+// Layouts of the native C++ types that NativeModule reaches only through pointers and byte offsets.
+// Their fields are read by offset in NativeModule, so they are declared here without members.
 namespace NativeLayout
 {
 	internal struct NativeString { }

@@ -7,7 +7,7 @@ using System.Security;
 using System.Threading;
 using NativeLayout;
 
-internal partial class Module1
+internal partial class NativeModule
 {
 	[FixedAddressValueType]
 	internal static int ExitGuard;

@@ -4,9 +4,9 @@ using System.Runtime.InteropServices;
 using System.Security;
 using NativeLayout;
 
-// The native functions and fields of the C++ module that Module1.cs calls but does not hold,
-// declared the way Module1.cs declares its other native functions.
-internal partial class Module1
+// The native functions and fields of the C++ module that NativeModule.cs calls but does not hold,
+// declared the way NativeModule.cs declares its other native functions.
+internal partial class NativeModule
 {
 	internal static unsafe DemoReader.Parser* nativeParser;
 
