@@ -57,7 +57,7 @@ namespace ManagedDemoReader
             // Lets scan suckah
             for (int i = 0; i < demo.FragEvents.Count; i++)
             {
-                Event frag = (Event)demo.FragEvents[i];
+                Event frag = demo.FragEvents[i];
 
                 // If not warmup
                 if (frag.GameState != 0)
