@@ -91,6 +91,7 @@ namespace MediaManager.Tests
             // The garbage demo leaves the program usable
             Show(_frame, _folder, "other.dm_84");
             Assert.Equal("n/a", _frame.infoPanel1.grpMap.Text);
+            Assert.DoesNotContain(_frame.infoPanel1.groupBox2.Controls.Cast<Control>(), c => c.Text == "DemoTest Server");
         }
 
         [Fact]

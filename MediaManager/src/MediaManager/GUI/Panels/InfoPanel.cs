@@ -102,6 +102,7 @@ namespace MediaManager.GUI.Panels {
             txtmotd2.Text = Library.RemoveColorCodes(_demo.Motd[1]);
             txtmotd3.Text = Library.RemoveColorCodes(_demo.Motd[2]);
             txtmotd4.Text = Library.RemoveColorCodes(_demo.Motd[3]);
+            txtServerName.Text = string.Empty;
             if (_demo.ServerConfig.ContainsKey("sv_hostname")) {
                 txtServerName.Text = Library.RemoveColorCodes(_demo.ServerConfig["sv_hostname"].ToString());
             }
