@@ -49,6 +49,8 @@ namespace MediaManager.Tests
         [Fact]
         public void BrowsesFoldersAndSavesTheLastOneOnQuit()
         {
+            Directory.CreateDirectory(Path.Combine(_folder, "sub", "inner"));
+            File.Copy(Sample, Path.Combine(_folder, "sub", "inner", "a.dm_84"));
             _frame = Start(_folder);
             Assert.Equal(new[] { "Parent Directory", "sub" },
                          _frame.lstFolders.Items.Cast<ListViewItem>().Select(i => i.Text).Where(t => !t.StartsWith("---")));
@@ -57,6 +59,18 @@ namespace MediaManager.Tests
             Raise(_frame, "lstFolders_DoubleClick", EventArgs.Empty);
             Assert.Equal("Ultraviolet MediaManager v2 RC 1 | Directory: " + Path.Combine(_folder, "sub"), _frame.Text);
             Assert.Empty(_frame.demoListView.Items);
+
+            // Going up into a folder removed meanwhile, and listing it again, say why nothing is shown
+            _frame.lstFolders.Items[2].Selected = true;
+            Raise(_frame, "lstFolders_DoubleClick", EventArgs.Empty);
+            Assert.Single(_frame.demoListView.Items);
+            Directory.Delete(Path.Combine(_folder, "sub"), true);
+            Raise(_frame, "lstFolders_KeyDown", new KeyEventArgs(Keys.Back));
+            Assert.StartsWith("Could not open directory " + Path.Combine(_folder, "sub") + ": ", _frame.toolStripStatusLabel.Text);
+            Assert.Empty(_frame.demoListView.Items);
+            Assert.EndsWith("Directory: " + Path.Combine(_folder, "sub"), _frame.Text);
+            _frame.btnFilters.PerformClick();
+            Assert.StartsWith("Could not list the demos in ", _frame.toolStripStatusLabel.Text);
 
             Raise(_frame, "lstFolders_KeyDown", new KeyEventArgs(Keys.Back));
             Assert.Equal(2, _frame.demoListView.Items.Count);

@@ -506,8 +506,11 @@ namespace MediaManager.Core
 
                 
             }
-            catch
+            catch (Exception ex)
             {
+                _frame.demoListView.Items.Clear();
+                _frame.Text = "Ultraviolet MediaManager v2 RC 1 | Directory: " + _currentDirectory;
+                PrintMessage("Could not open directory " + newFolder + ": " + ex.Message);
             }
         }
 
@@ -544,8 +547,9 @@ namespace MediaManager.Core
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                PrintMessage("Could not list the demos in " + path + ": " + ex.Message);
             }
 
         }
