@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -128,6 +129,19 @@ namespace MediaManager.Tests
             _frame.btnRunEvent.PerformClick();
             WaitFor(() => _frame.toolStripStatusLabel.Text.StartsWith("Fragscan failed: "));
             Assert.False(_frame.progressBar.Visible);
+
+            // A scan that cannot be written (a full disk) is reported, and its file is closed
+            Row(_frame, "broken_info.dm_84").Checked = false;
+            Row(_frame, "sample_260b.dm_84").Checked = true;
+            using (Process ln = Process.Start("ln", "-s /dev/full \"" + Path.Combine(_folder, "sample_260b.dm_84.txt") + "\""))
+                ln.WaitForExit();
+            _frame.toolStripStatusLabel.Text = "";
+            _frame.btnRunEvent.PerformClick();
+            WaitFor(() => _frame.toolStripStatusLabel.Text.StartsWith("Fragscan failed: "));
+            ProcessStartInfo open = new ProcessStartInfo("find", "/proc/" + Process.GetCurrentProcess().Id + "/fd -lname /dev/full")
+                { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process find = Process.Start(open))
+                Assert.Equal("", find.StandardOutput.ReadToEnd());
         }
 
         [Fact]

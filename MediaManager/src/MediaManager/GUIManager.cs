@@ -995,10 +995,12 @@ namespace MediaManager.Core
                 fraglist = Library.RemoveColorCodes(fraglist);
                 if (fraglist != null)
                 {
-                    StreamWriter wr = new StreamWriter(demo.DemoFullPath + ".txt");
-                    wr.Write(fraglist);
-                    wr.Flush();
-                    wr.Close();
+                    using (StreamWriter wr = new StreamWriter(demo.DemoFullPath + ".txt"))
+                    {
+                        wr.Write(fraglist);
+                        wr.Flush();
+                        wr.Close();
+                    }
                 }
 
                 EnsureVisibility(demo);
