@@ -60,6 +60,11 @@ namespace MediaManager.Core
 
                 StringBuilder sb = new StringBuilder();
 
+                if( stop.Days != 0 )
+                {
+                    sb.Append(stop.Days + " day" + (stop.Days > 1 ? "s " : " "));
+                }
+
                 if( stop.Hours != 0 )
                 {
                     sb.Append(stop.Hours + " hour" + (stop.Hours > 1 ? "s " : " "));
@@ -72,7 +77,7 @@ namespace MediaManager.Core
 
                 if( stop.Seconds != 0 )
                 {
-                    sb.Append(stop.Seconds + " second" + (stop.Seconds > 1 ? "s and " : " and "));
+                    sb.Append(stop.Seconds + " second" + (stop.Seconds > 1 ? "s " : " ") + (stop.Milliseconds != 0 ? "and " : ""));
                 }
 
                 if( stop.Milliseconds != 0 )
