@@ -81,7 +81,7 @@ namespace ManagedDemoReader
             set
             {
                 if (!_playerInfo.ContainsKey("deaths"))
-                    _playerInfo.Add("deaths", "1");
+                    _playerInfo.Add("deaths", value.ToString());
                 else
                     _playerInfo["deaths"] = value.ToString();
             }
@@ -93,7 +93,7 @@ namespace ManagedDemoReader
             set
             {
                 if (!_playerInfo.ContainsKey("kills"))
-                    _playerInfo.Add("kills", "1");
+                    _playerInfo.Add("kills", value.ToString());
                 else
                     _playerInfo["kills"] = value.ToString();
             }
