@@ -52,7 +52,8 @@ namespace MediaManager.Tests
         [InlineData(false)]
         public void TeamKillCountsOnlyWhenAllowed(bool allowTks)
         {
-            Assert.Equal(allowTks, Scan(1, allowTks).Contains("Delta WAS KILLED BY TEAMMATE Alpha"));
+            // Allowed, it is a spree of its own, which the end of the demo closes
+            Assert.Equal(allowTks, Scan(1, allowTks).Contains("Delta WAS KILLED BY TEAMMATE Alpha" + System.Environment.NewLine + "Time was over"));
         }
     }
 }

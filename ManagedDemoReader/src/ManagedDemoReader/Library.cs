@@ -126,7 +126,7 @@ namespace ManagedDemoReader
             if (lastEvent != null)
                 dmgCount = lastEvent.currentDamage;
 
-            AddFragsToGlobalList(frags, builder, fragCount, true, isPov, dmgCount);
+            AddFragsToGlobalList(frags, builder, fragCount, false, isPov, dmgCount);
 
 
             return builder.ToString();
